@@ -18,12 +18,17 @@ namespace BetterBands.Tests
             On.RoR2.ItemDisplayRuleSet.Init -= BandDisplays.AddDisplay;
         }
 
-        // As the game does: the bodies are laid and catalogued, the mod loader attaches the
-        // plug-in, then the game sets up its display rules.
-        private static void Start(params GameObject[] catalog)
+        // As the game does: the bodies are catalogued, then the mod loader attaches the plug-in.
+        private static void Attach(params GameObject[] catalog)
         {
             BodyCatalog.allBodyPrefabs = catalog;
             new GameObject("BepInEx_Manager").AddComponent<BandDisplays>();
+        }
+
+        // Then the game sets up its display rules.
+        private static void Start(params GameObject[] catalog)
+        {
+            Attach(catalog);
             ItemDisplayRuleSet.Init();
         }
 
@@ -100,8 +105,7 @@ namespace BetterBands.Tests
                 seenByGame = Rule(mage, 0).childName;
                 orig();
             };
-            BodyCatalog.allBodyPrefabs = new[] { mage };
-            new GameObject("BepInEx_Manager").AddComponent<BandDisplays>();
+            Attach(mage);
             On.RoR2.ItemDisplayRuleSet.Init += game;
             try
             {
