@@ -11,9 +11,8 @@ namespace BetterBands
     {
         public static void OverrideDisplay(GameObject mdl, GameObject item, string chName, Vector3 pos, Vector3 angle, Vector3 scale)
         {
-            foreach (var i in mdl.GetComponentInChildren<CharacterModel>().itemDisplayRuleSet.keyAssetRuleGroups)
+            foreach (var idrg in mdl.GetComponentInChildren<CharacterModel>().itemDisplayRuleSet.keyAssetRuleGroups)
             {
-                var idrg = i;
                 try
                 {
                     // Only the first rule of each group is compared and changed; a group with no
