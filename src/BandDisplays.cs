@@ -94,7 +94,7 @@ namespace BetterBands
             // unchanged.
             var mageBody = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Mage/MageBody.prefab").WaitForCompletion();
             var commandoBody = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion();
-            var sniperBody = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Huntress/HuntressBody.prefab").WaitForCompletion();
+            var huntressBody = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Huntress/HuntressBody.prefab").WaitForCompletion();
             var banditBody = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Bandit2/Bandit2Body.prefab").WaitForCompletion();
             var toolbotBody = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Toolbot/ToolbotBody.prefab").WaitForCompletion();
             var engiBody = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Engi/EngiBody.prefab").WaitForCompletion();
@@ -177,7 +177,7 @@ namespace BetterBands
                                 }
                             }
                         }
-                        if (body == sniperBody)
+                        if (body == huntressBody)
                         {
                             foreach (var keyassetRuleGroup in (body.GetComponentInChildren<CharacterModel>()).itemDisplayRuleSet.keyAssetRuleGroups)
                             {
