@@ -141,11 +141,11 @@ namespace BetterBands
                                         keyassetRuleGroup.displayRuleGroup.rules[0].childName = "ClavicleR";
                                         // Position is in the bone's local space, so values tuned
                                         // for one body do not carry over to another.
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)-0.00793, (float)-0.01487, (float)-0.01729);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)325, (float)20, (float)0);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(-0.00793f, -0.01487f, -0.01729f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(325f, 20f, 0f);
                                         // Scale multiplies the display prefab's own size; an even
                                         // 0.12 on all axes keeps the ring's proportions.
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)0.12, (float)0.12, (float)0.12);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(0.12f, 0.12f, 0.12f);
                                     }
                                 }
                                 catch
@@ -163,12 +163,12 @@ namespace BetterBands
                                     if (keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayIceRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayFireRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayVoidRing"))
                                     {
                                         keyassetRuleGroup.displayRuleGroup.rules[0].childName = "HeadCenter";
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)0.00074, (float)-0.18093, (float)0.00626);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)90, (float)0, (float)0);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(0.00074f, -0.18093f, 0.00626f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(90f, 0f, 0f);
                                         // Unequal scale: z at 0.2 against 0.45 on x and y flattens
                                         // the ring along one local axis so it sits tighter to the
                                         // head.
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)0.45, (float)0.45, (float)0.2);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(0.45f, 0.45f, 0.2f);
                                     }
                                 }
                                 catch
@@ -186,9 +186,9 @@ namespace BetterBands
                                     if (keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayIceRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayFireRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayVoidRing"))
                                     {
                                         keyassetRuleGroup.displayRuleGroup.rules[0].childName = "HeadCenter";
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)-0.00581, (float)-0.15465, (float)-0.00326);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)90, (float)353.8943, (float)0);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)0.2, (float)0.2, (float)0.2);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(-0.00581f, -0.15465f, -0.00326f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(90f, 353.8943f, 0f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(0.2f, 0.2f, 0.2f);
                                     }
                                 }
                                 catch
@@ -206,9 +206,9 @@ namespace BetterBands
                                     if (keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayIceRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayFireRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayVoidRing"))
                                     {
                                         keyassetRuleGroup.displayRuleGroup.rules[0].childName = "Head";
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)0.00081, (float)-0.06583, (float)0.01264);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)80.00002, (float)180, (float)180);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)0.15, (float)0.15, (float)0.15);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(0.00081f, -0.06583f, 0.01264f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(80.00002f, 180f, 180f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(0.15f, 0.15f, 0.15f);
                                     }
                                 }
                                 catch
@@ -230,10 +230,10 @@ namespace BetterBands
                                         // bodies because this bone's local space is scaled
                                         // differently; 2.3 times on every axis is needed for the
                                         // band to show at a matching size.
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)-0.02293, (float)2.07109, (float)0.38638);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(-0.02293f, 2.07109f, 0.38638f);
                                         // The 1E-05 angles are effectively zero.
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)60, (float)1E-05, (float)1E-05);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)2.3, (float)2.3, (float)2.3);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(60f, 1E-05f, 1E-05f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(2.3f, 2.3f, 2.3f);
                                     }
                                 }
                                 catch
@@ -251,9 +251,9 @@ namespace BetterBands
                                     if (keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayIceRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayFireRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayVoidRing"))
                                     {
                                         keyassetRuleGroup.displayRuleGroup.rules[0].childName = "HeadCenter";
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)0.00274, (float)-0.03971, (float)0.00236);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)70.00002, (float)180, (float)180);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)0.45, (float)0.45, (float)0.175);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(0.00274f, -0.03971f, 0.00236f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(70.00002f, 180f, 180f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(0.45f, 0.45f, 0.175f);
                                     }
                                 }
                                 catch
@@ -271,9 +271,9 @@ namespace BetterBands
                                     if (keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayIceRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayFireRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayVoidRing"))
                                     {
                                         keyassetRuleGroup.displayRuleGroup.rules[0].childName = "Head";
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)-0.00102, (float)-0.01095, (float)0.01069);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)70.00002, (float)180, (float)180);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)0.2, (float)0.2, (float)0.15);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(-0.00102f, -0.01095f, 0.01069f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(70.00002f, 180f, 180f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(0.2f, 0.2f, 0.15f);
                                     }
                                 }
                                 catch
@@ -291,9 +291,9 @@ namespace BetterBands
                                     if (keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayIceRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayFireRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayVoidRing"))
                                     {
                                         keyassetRuleGroup.displayRuleGroup.rules[0].childName = "Neck";
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)0.0079, (float)0.04562, (float)-0.00803);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)300, (float)180, (float)180);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)0.15, (float)0.15, (float)0.2);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(0.0079f, 0.04562f, -0.00803f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(300f, 180f, 180f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(0.15f, 0.15f, 0.2f);
                                     }
                                 }
                                 catch
@@ -314,9 +314,9 @@ namespace BetterBands
                                         // As with the toolbot, this body's bone space needs a
                                         // large scale, 5 by 5 by 3, which also flattens the ring
                                         // on z.
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)-0.04129, (float)-1.49135, (float)-0.68773);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)85.00001, (float)0, (float)0);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)5, (float)5, (float)3);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(-0.04129f, -1.49135f, -0.68773f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(85.00001f, 0f, 0f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(5f, 5f, 3f);
                                     }
                                 }
                                 catch
@@ -334,11 +334,11 @@ namespace BetterBands
                                     if (keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayIceRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayFireRing") || keyassetRuleGroup.displayRuleGroup.rules[0].followerPrefab.name.Equals("DisplayVoidRing"))
                                     {
                                         keyassetRuleGroup.displayRuleGroup.rules[0].childName = "Neck";
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3((float)-0.00911, (float)0.0431, (float)0.01236);
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3((float)270, (float)0.07719, (float)0);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localPos = new Vector3(-0.00911f, 0.0431f, 0.01236f);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localAngles = new Vector3(270f, 0.07719f, 0f);
                                         // z at 0.15 against 0.25 on x and y flattens the ring
                                         // along its local z axis.
-                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3((float)0.25, (float)0.25, (float)0.15);
+                                        keyassetRuleGroup.displayRuleGroup.rules[0].localScale = new Vector3(0.25f, 0.25f, 0.15f);
                                     }
                                 }
                                 catch
